@@ -1,0 +1,7 @@
+namespace ObbeNix
+{
+    public class Status
+    {
+        public string status { get; set; }
+    }
+}
