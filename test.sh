@@ -10,4 +10,4 @@ until curl -sf "https://localhost:8443/wellanix/rest-api/v100/windowsconfig?API-
     kill -0 $server
     sleep 1
 done
-MONO_IOMAP=all PATH="$PWD/stubs/bin:$PATH" xvfb-run -a dotnet test Clients.slnx --no-build -m:1
+MONO_IOMAP=all PATH="$PWD/stubs/bin:$PATH" timeout 1800 xvfb-run -a dotnet test Clients.slnx --no-build -m:1

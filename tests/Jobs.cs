@@ -186,6 +186,7 @@ namespace Tests
         {
             string paid = app.Link("پخش سفر به ماه | فیلم کامل");
             Assert.Equal(new[] { Upgrade, "Login: ایمیل" }, app.Open(paid));
+            Assert.Equal(new[] { Upgrade, "Login: ایمیل" }, app.Open(paid.Replace("&l=", "&l=" + Uri.EscapeDataString("تیزر *"))));
 
             app.SignIn("sara@example.com", "sara-pass");
             Assert.Equal(new[] { Upgrade, "subscribtion: برای دیدن و دانلود ویدیوهای ویژه باید اشتراک تهیه کنید" }, app.Open(paid));

@@ -57,7 +57,7 @@ namespace CefSharp.WinForms
                     html = web.DownloadString(url);
                 }
             }
-            catch (WebException e)
+            catch (Exception e)
             {
                 html = e.Message;
             }
@@ -75,7 +75,8 @@ namespace CefSharp.WinForms
                 string href = WebUtility.HtmlDecode(a.Groups[1].Value);
                 Uri absolute;
                 link.Tag = Uri.TryCreate(href, UriKind.Absolute, out absolute) ? href : new Uri(new Uri(url), href).AbsoluteUri;
-                link.LinkClicked += delegate { Load((string)link.Tag); };
+                link.LinkClicked += (sender, e) => { if (e.Button == MouseButtons.Left) Load((string)link.Tag); };
+                link.MouseUp += (sender, e) => OnMouseUp(e);
                 Controls.Add(link);
             }
         }
@@ -106,7 +107,7 @@ namespace CefSharp.WinForms
                         Load(Address);
                 });
             }
-            menu.Show(this, e.Location);
+            menu.Show(Cursor.Position);
         }
     }
 }

@@ -93,7 +93,7 @@ site.MapGet("/subscription/purchase_plans", () =>
     foreach (var plan in settings["Plans"].AsArray())
         page.Append("<p><a href=\"" + Html("createtransaction.php?msisdn=" + Url(plan["msisdn"]) + "&period=" + Url(plan["period"])) + "\">"
             + Html(plan["title"]) + "</a></p>");
-    return Page(page.ToString());
+    return Page(page + "<a href=\"../\">خانه</a>");
 });
 
 site.MapGet("/login/logout", () => Page("<h1>از حساب خود خارج شدید</h1><a href=\"../\">خانه</a>"));
