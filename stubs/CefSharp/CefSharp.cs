@@ -21,10 +21,10 @@ namespace CefSharp
     public enum CefReturnValue { Cancel, Continue }
     public enum CefMenuCommand { Reload = 102 }
     public enum CefEventFlags { None }
-    public enum CefErrorCode { None }
-    public enum CefTerminationStatus { AbnormalTermination }
-    public enum UrlRequestStatus { Success }
-    public enum WindowOpenDisposition { CurrentTab }
+    public enum CefErrorCode { }
+    public enum CefTerminationStatus { }
+    public enum UrlRequestStatus { }
+    public enum WindowOpenDisposition { }
 
     public interface IRequest
     {
