@@ -29,6 +29,7 @@ namespace Tests
         public const string Brand = "ObbeNix", Site = Server + "/wellanix/";
 #endif
         public static readonly string Vlc = Path.Combine(FileUtils.currentlocation, "vlc", "vlc.exe.log");
+        public static readonly string EagleGet = Path.Combine(FileUtils.currentlocation, "EagleGet", "eg.exe.log");
         public static readonly string Explorer = Environment.GetEnvironmentVariable("PATH").Split(':')
             .Select(dir => Path.Combine(dir, "explorer.exe")).First(File.Exists) + ".log";
         private readonly Thread ui;
@@ -36,7 +37,7 @@ namespace Tests
         // Signed out, nothing downloaded today, the players' logs empty.
         public static void Reset()
         {
-            foreach (string file in new[] { "status", "user.json", "downloads", Vlc, Explorer })
+            foreach (string file in new[] { "status", "user.json", "downloads", Vlc, EagleGet, Explorer })
                 File.Delete(Path.Combine(FileUtils.currentlocation, file));
             Config.userinf = new UserInf();
             Config.gopayment = false;
@@ -171,14 +172,15 @@ namespace Tests
         }
 
         [Fact]
-        public void TeaserAndSeries_ShowTheirTitlesAndPlayInVlc()
+        public void TeaserAndSeries_ShowTheirTitlesAndPlayInTheChosenPlayer()
         {
             var seen = app.Open(app.Link("پخش سفر به ماه | تیزر"), d => App.Click(d, "VLC"));
             Assert.Equal(new[] { "SelectPlayer: " + App.Brand + " | سفر به ماه | تیزر" }, seen);
             Assert.Contains("moon-teaser.mp4 --meta-title " + App.Brand + " | سفر به ماه | تیزر --video-on-top", App.Log(App.Vlc));
 
-            seen = app.Open(app.Link("پخش خانه کوچک | 1 تیزر"));
+            seen = app.Open(app.Link("پخش خانه کوچک | 1 تیزر"), d => App.Click(d, "EagleGet"));
             Assert.Equal(new[] { "SelectPlayer: " + App.Brand + " | خانه کوچک | فصل 1   قسمت 1 تیزر | زیرنویس 720" }, seen);
+            Assert.Equal("https://localhost:8443/media/house-s1-teaser.mp4\n", App.Log(App.EagleGet));
         }
 
         [Fact]

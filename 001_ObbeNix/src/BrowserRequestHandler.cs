@@ -44,6 +44,7 @@ namespace ObbeNix
                 
                 process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 process.Start();
+                process.Dispose();
             }
             catch (Exception)
             {
@@ -66,7 +67,7 @@ namespace ObbeNix
                     process.StartInfo.Verb = "runas";
                     process.StartInfo.CreateNoWindow = true;
                     if (defualtidm)
-                    process.StartInfo.WorkingDirectory = Environment.ExpandEnvironmentVariables(@"%programfiles%\Internet Download Manager");
+                    process.StartInfo.WorkingDirectory = @"C:\Program Files\Internet Download Manager";
                     else
                     process.StartInfo.WorkingDirectory = @"C:\Program Files (x86)\Internet Download Manager";
                     process.StartInfo.FileName = Path.Combine(process.StartInfo.WorkingDirectory, "IDMan.exe");
@@ -75,6 +76,7 @@ namespace ObbeNix
                     process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     process.Start();
                     process.WaitForExit();
+                    process.Dispose();
                 }
             }
             catch (Exception)
@@ -88,9 +90,7 @@ namespace ObbeNix
         {
             try
             {
-                var defualtidm = Directory.Exists(@"C:\Program Files\Internet Download Manager");
-                var defualtidm32 = Directory.Exists(@"C:\Program Files (x86)\Internet Download Manager");
-                if (defualtidm || defualtidm32)
+                if (Directory.Exists(FileUtils.currentlocation + "\\EagleGet"))
                 {
                     System.Diagnostics.Process process = new System.Diagnostics.Process();
                     process.StartInfo.UseShellExecute = false;
@@ -99,14 +99,12 @@ namespace ObbeNix
                     process.StartInfo.CreateNoWindow = true;
                     process.StartInfo.WorkingDirectory = FileUtils.currentlocation + "\\EagleGet";
                     process.StartInfo.FileName = Path.Combine(process.StartInfo.WorkingDirectory, "eg.exe");
-                    if (defualtidm)
-                        process.StartInfo.Arguments = "" + '"' + (url ?? "").Replace("\"", "") + '"';
-                    else
-                        process.StartInfo.Arguments = "/d " + '"' + (url ?? "").Replace("\"", "") + '"';
+                    process.StartInfo.Arguments = "" + '"' + (url ?? "").Replace("\"", "") + '"';
 
                     process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     process.Start();
                     process.WaitForExit();
+                    process.Dispose();
                 }
             }
             catch (Exception)

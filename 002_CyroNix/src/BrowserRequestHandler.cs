@@ -56,6 +56,7 @@ namespace CyroNix
                 process.StartInfo.Arguments = "-vvv \"" + StripQuotes(url) + "\" --meta-title \"" + StripQuotes(title) + "\" --video-on-top";
                 process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 process.Start();
+                process.Dispose();
             }
             catch(Exception e)
             {
@@ -76,7 +77,7 @@ namespace CyroNix
                     process.StartInfo.Verb = "runas";
                     process.StartInfo.CreateNoWindow = true;
                     if (DirPathx86)
-                        process.StartInfo.FileName = Environment.ExpandEnvironmentVariables("%programfiles%\\Internet Download Manager\\IDMan.exe");
+                        process.StartInfo.FileName = "C:\\Program Files\\Internet Download Manager\\IDMan.exe";
                     else
                         process.StartInfo.FileName = "C:\\Program Files (x86)\\Internet Download Manager\\IDMan.exe";
                     process.StartInfo.WorkingDirectory = Path.GetDirectoryName(process.StartInfo.FileName);
@@ -84,6 +85,7 @@ namespace CyroNix
                     process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     process.Start();
                     process.WaitForExit();
+                    process.Dispose();
                 }
             }
             catch (Exception e)
@@ -95,9 +97,7 @@ namespace CyroNix
         {
             try
             {
-                bool DirPathx86 = Directory.Exists(@"C:\Program Files\Internet Download Manager");
-                bool DirPath = Directory.Exists(@"C:\Program Files (x86)\Internet Download Manager");
-                if (DirPathx86 || DirPath)
+                if (Directory.Exists(FileUtils.currentlocation + "\\EagleGet"))
                 {
                     Process process = new Process();
                     process.StartInfo.UseShellExecute = false;
@@ -106,13 +106,11 @@ namespace CyroNix
                     process.StartInfo.WorkingDirectory = FileUtils.currentlocation + "\\EagleGet";
                     process.StartInfo.Verb = "runas";
                     process.StartInfo.CreateNoWindow = true;
-                    if (DirPathx86)
-                        process.StartInfo.Arguments = "\"" + StripQuotes(url) + "\"";
-                    else
-                        process.StartInfo.Arguments = "/d \"" + StripQuotes(url) + "\"";
+                    process.StartInfo.Arguments = "\"" + StripQuotes(url) + "\"";
                     process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     process.Start();
                     process.WaitForExit();
+                    process.Dispose();
                 }
             }
             catch (Exception e)
