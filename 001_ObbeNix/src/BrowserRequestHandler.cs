@@ -57,16 +57,16 @@ namespace ObbeNix
         {
             try
             {
-                var defualtidm = Directory.Exists(@"C:\Program Files\Internet Download Manager");
-                var defualtidm32 = Directory.Exists(@"C:\Program Files (x86)\Internet Download Manager");
-                if (defualtidm || defualtidm32)
+                var defaultidm = Directory.Exists(@"C:\Program Files\Internet Download Manager");
+                var defaultidm32 = Directory.Exists(@"C:\Program Files (x86)\Internet Download Manager");
+                if (defaultidm || defaultidm32)
                 {
                     System.Diagnostics.Process process = new System.Diagnostics.Process();
                     process.StartInfo.UseShellExecute = false;
                     process.StartInfo.RedirectStandardOutput = true;
                     process.StartInfo.Verb = "runas";
                     process.StartInfo.CreateNoWindow = true;
-                    if (defualtidm)
+                    if (defaultidm)
                     process.StartInfo.WorkingDirectory = @"C:\Program Files\Internet Download Manager";
                     else
                     process.StartInfo.WorkingDirectory = @"C:\Program Files (x86)\Internet Download Manager";
@@ -99,7 +99,7 @@ namespace ObbeNix
                     process.StartInfo.CreateNoWindow = true;
                     process.StartInfo.WorkingDirectory = FileUtils.currentlocation + "\\EagleGet";
                     process.StartInfo.FileName = Path.Combine(process.StartInfo.WorkingDirectory, "eg.exe");
-                    process.StartInfo.Arguments = "" + '"' + (url ?? "").Replace("\"", "") + '"';
+                    process.StartInfo.Arguments = '"' + (url ?? "").Replace("\"", "") + '"';
 
                     process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     process.Start();
@@ -123,59 +123,58 @@ namespace ObbeNix
                 var uri = new Uri(request.Url);
                 var pid = HttpUtility.ParseQueryString(uri.Query).Get("pid");
                 var movieurl = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(pid));
-                var p = HttpUtility.ParseQueryString(uri.Query).Get("l");
-                string currentlink = p;
-                var s = HttpUtility.ParseQueryString(uri.Query).Get("t");
-                var st = HttpUtility.ParseQueryString(uri.Query).Get("vt");
-                s = HttpUtility.UrlDecode(s);
+                string currentlink = HttpUtility.ParseQueryString(uri.Query).Get("l");
+                var title = HttpUtility.ParseQueryString(uri.Query).Get("t");
+                var vidtype = HttpUtility.ParseQueryString(uri.Query).Get("vt");
+                title = HttpUtility.UrlDecode(title);
                 try
                 {
-                    if (st.Equals("m"))
+                    if (vidtype.Equals("m"))
                     {
-                        s = "ObbeNix | "+ s + " | " + currentlink;
+                        title = "ObbeNix | "+ title + " | " + currentlink;
                     }
-                    else if (st.Equals("s"))
+                    else if (vidtype.Equals("s"))
                     {
-                        var ss = HttpUtility.ParseQueryString(uri.Query).Get("s");
+                        var season = HttpUtility.ParseQueryString(uri.Query).Get("s");
                         var quality = "";
-                        if (ss.Contains("زیرنویس"))
+                        if (season.Contains("زیرنویس"))
                         {
-                            if (ss.Contains("720"))
+                            if (season.Contains("720"))
                             {
                                 quality = "زیرنویس 720";
                             }
-                            if (ss.Contains("480"))
+                            if (season.Contains("480"))
                             {
                                 quality = "زیرنویس 480";
                             }
-                            if (ss.Contains("1080"))
+                            if (season.Contains("1080"))
                             {
                                 quality = "زیرنویس 1080";
                             }
                         }
-                        else if (ss.Contains("دوبله"))
+                        else if (season.Contains("دوبله"))
                         {
-                            if (ss.Contains("720"))
+                            if (season.Contains("720"))
                             {
                                 quality = "دوبله 720";
                             }
-                            if (ss.Contains("480"))
+                            if (season.Contains("480"))
                             {
                                 quality = "دوبله 480";
                             }
-                            if (ss.Contains("1080"))
+                            if (season.Contains("1080"))
                             {
                                 quality = "دوبله 1080";
                             }
                         }
-                        ss = ss.Replace("زیرنویس","").Replace("دوبله","").Replace("480p", "").Replace("720p", "").Replace("1080p", "").Replace("x265", "").Replace("x264", "");
-                        ss = ss.Replace("480P", "").Replace("720P", "").Replace("1080P", "").Replace("X265", "").Replace("X264", "");
-                        s =s= "ObbeNix | "+ s + " | فصل " + ss + " قسمت " + currentlink + " | "+ quality;
+                        season = season.Replace("زیرنویس","").Replace("دوبله","").Replace("480p", "").Replace("720p", "").Replace("1080p", "").Replace("x265", "").Replace("x264", "");
+                        season = season.Replace("480P", "").Replace("720P", "").Replace("1080P", "").Replace("X265", "").Replace("X264", "");
+                        title = "ObbeNix | "+ title + " | فصل " + season + " قسمت " + currentlink + " | "+ quality;
                     }
                 }
                 catch (Exception)
                 {
-                    s = "ObbeNix";
+                    title = "ObbeNix";
                 }
 
                 if (!currentlink.Contains("تیزر") && Config.appconfig.winapp_all_paid.Equals("1")
@@ -191,19 +190,19 @@ namespace ObbeNix
                                 cum.ShowDialog();
                             }));
 
-                            subscribtion loginpage = new subscribtion();
+                            subscribtion subscribtionpage = new subscribtion();
                             Form1.main.Invoke((MethodInvoker)(() =>
                             {
-                                loginpage.ShowDialog();
+                                subscribtionpage.ShowDialog();
                             }));
 
                         }
                         else
                         {
-                            SelectPlayer loginpage = new SelectPlayer(movieurl,s);
+                            SelectPlayer playerpage = new SelectPlayer(movieurl,title);
                             Form1.main.Invoke((MethodInvoker)(() =>
                             {
-                                loginpage.ShowDialog();
+                                playerpage.ShowDialog();
                             }));
                         }
                     }
@@ -223,10 +222,10 @@ namespace ObbeNix
                 }
                 else
                 {
-                    SelectPlayer loginpage = new SelectPlayer(movieurl, s);
+                    SelectPlayer playerpage = new SelectPlayer(movieurl, title);
                     Form1.main.Invoke((MethodInvoker)(() =>
                     {
-                        loginpage.ShowDialog();
+                        playerpage.ShowDialog();
                     }));
                 }
                 return true;
@@ -252,10 +251,10 @@ namespace ObbeNix
                                 cum.ShowDialog();
                             }));
 
-                            subscribtion loginpage = new subscribtion();
+                            subscribtion subscribtionpage = new subscribtion();
                             Form1.main.Invoke((MethodInvoker)(() =>
                             {
-                                loginpage.ShowDialog();
+                                subscribtionpage.ShowDialog();
                             }));
 
                         }
@@ -327,10 +326,10 @@ namespace ObbeNix
                 }
                 else
                 {
-                    subscribtion loginpage = new subscribtion();
+                    subscribtion subscribtionpage = new subscribtion();
                     Form1.main.Invoke((MethodInvoker)(() =>
                     {
-                        loginpage.ShowDialog();
+                        subscribtionpage.ShowDialog();
                     }));
                     return true;
                 }
@@ -338,9 +337,9 @@ namespace ObbeNix
             if (request.Url.ToLower().Contains("createtransaction.php"))
             {
                 var uri = new Uri(request.Url);
-                var isdnnumber = HttpUtility.ParseQueryString(uri.Query).Get("period");
+                var period = HttpUtility.ParseQueryString(uri.Query).Get("period");
                 var msisdn= HttpUtility.ParseQueryString(uri.Query).Get("msisdn");
-                var newurl = Config.appconfig.PaymentLink+ "createtransaction.php?msisdn="+msisdn+"&period="+ isdnnumber;
+                var newurl = Config.appconfig.PaymentLink+ "createtransaction.php?msisdn="+msisdn+"&period="+ period;
                 FileUtils.OpenUrl(newurl);
                 return true;
             }
@@ -352,7 +351,7 @@ namespace ObbeNix
             else if (request.Url.ToLower().Contains("login/logout"))
             {
                 FileUtils.UpdateStatus(0);
-                string returnstring = FileUtils.GetGit(Config.Getdevicelogout()+"&userid="+Config.userinf.user_id+"&deviceid="+FingerPrint.Value());
+                FileUtils.GetGit(Config.Getdevicelogout()+"&userid="+Config.userinf.user_id+"&deviceid="+FingerPrint.Value());
             }
 
             try{
@@ -461,8 +460,6 @@ namespace ObbeNix
 
         public void OnResourceRedirect(IWebBrowser browserControl, IBrowser browser, IFrame frame, IRequest request, IResponse response, ref string newUrl)
         {
-            var url = newUrl;
-            newUrl = url;
         }
 
         public bool OnProtocolExecution(IWebBrowser browserControl, IBrowser browser, string url)
