@@ -67,16 +67,16 @@ namespace CyroNix
         {
             try
             {
-                bool DirPathx86 = Directory.Exists(@"C:\Program Files\Internet Download Manager");
-                bool DirPath = Directory.Exists(@"C:\Program Files (x86)\Internet Download Manager");
-                if (DirPathx86 || DirPath)
+                bool defaultidm = Directory.Exists(@"C:\Program Files\Internet Download Manager");
+                bool defaultidm32 = Directory.Exists(@"C:\Program Files (x86)\Internet Download Manager");
+                if (defaultidm || defaultidm32)
                 {
                     Process process = new Process();
                     process.StartInfo.UseShellExecute = false;
                     process.StartInfo.RedirectStandardOutput = true;
                     process.StartInfo.Verb = "runas";
                     process.StartInfo.CreateNoWindow = true;
-                    if (DirPathx86)
+                    if (defaultidm)
                         process.StartInfo.FileName = "C:\\Program Files\\Internet Download Manager\\IDMan.exe";
                     else
                         process.StartInfo.FileName = "C:\\Program Files (x86)\\Internet Download Manager\\IDMan.exe";
@@ -124,9 +124,8 @@ namespace CyroNix
             {
                 Uri uri = new Uri(request.Url);
                 string pid = System.Web.HttpUtility.ParseQueryString(uri.Query).Get("pid");
-                string reserveAddress = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(pid));
+                string movieurl = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(pid));
                 string lesson = System.Web.HttpUtility.ParseQueryString(uri.Query).Get("l");
-                string lessonn = lesson;
                 string title = System.Web.HttpUtility.ParseQueryString(uri.Query).Get("t");
                 string vidtype = System.Web.HttpUtility.ParseQueryString(uri.Query).Get("vt");
 
@@ -136,49 +135,49 @@ namespace CyroNix
                 {
                     if (vidtype.Equals("m"))
                     {
-                        title = "CyroNix | " + title + " | " + lessonn;
+                        title = "CyroNix | " + title + " | " + lesson;
                     }
                     else if (vidtype.Equals("s"))
                     {
-                        string sub = System.Web.HttpUtility.ParseQueryString(uri.Query).Get("s");
-                        string subtitle = "";
+                        string season = System.Web.HttpUtility.ParseQueryString(uri.Query).Get("s");
+                        string quality = "";
 
-                        if (sub.Contains("زیرنویس"))
+                        if (season.Contains("زیرنویس"))
                         {
-                            if(sub.Contains("720"))
+                            if(season.Contains("720"))
                             {
-                                subtitle = "زیرنویس 720";
+                                quality = "زیرنویس 720";
                             }
-                            if (sub.Contains("480"))
+                            if (season.Contains("480"))
                             {
-                                subtitle = "زیرنویس 480";
+                                quality = "زیرنویس 480";
                             }
-                            if (sub.Contains("1080"))
+                            if (season.Contains("1080"))
                             {
-                                subtitle = "زیرنویس 1080";
+                                quality = "زیرنویس 1080";
                             }
 
                         }
                         else
                         {
-                            if (sub.Contains("دوبله"))
+                            if (season.Contains("دوبله"))
                             {
-                                if (sub.Contains("720"))
+                                if (season.Contains("720"))
                                 {
-                                    subtitle = "دوبله 720";
+                                    quality = "دوبله 720";
                                 }
-                                if (sub.Contains("480"))
+                                if (season.Contains("480"))
                                 {
-                                    subtitle = "دوبله 480";
+                                    quality = "دوبله 480";
                                 }
-                                if (sub.Contains("1080"))
+                                if (season.Contains("1080"))
                                 {
-                                    subtitle = "دوبله 1080";
+                                    quality = "دوبله 1080";
                                 }
                             }
                         }
-                        sub = sub.Replace("زیرنویس", "").Replace("دوبله", "").Replace("480p", "").Replace("720p", "").Replace("1080p", "").Replace("x265", "").Replace("x264", "").Replace("480P", "").Replace("720P", "").Replace("1080P", "").Replace("X265", "").Replace("X264", "");
-                        title = title = "CyroNix | " + title + " | فصل " + sub + " قسمت " + lessonn + " | "+subtitle;
+                        season = season.Replace("زیرنویس", "").Replace("دوبله", "").Replace("480p", "").Replace("720p", "").Replace("1080p", "").Replace("x265", "").Replace("x264", "").Replace("480P", "").Replace("720P", "").Replace("1080P", "").Replace("X265", "").Replace("X264", "");
+                        title = "CyroNix | " + title + " | فصل " + season + " قسمت " + lesson + " | "+quality;
                     }
                 }
                 catch(Exception e)
@@ -188,10 +187,10 @@ namespace CyroNix
 
                 if ((lesson.Contains("تیزر") || !Config.appconfig.winapp_all_paid.Equals("1")) && !lesson.Contains("*"))
                 {
-                    SelectPlayer s = new SelectPlayer(reserveAddress, title);
+                    SelectPlayer playerpage = new SelectPlayer(movieurl, title);
                     Form1.main.Invoke(new MethodInvoker(delegate
                     {
-                        s.ShowDialog();
+                        playerpage.ShowDialog();
                     }));
                     return true;
                 }
@@ -223,19 +222,19 @@ namespace CyroNix
                             cum.ShowDialog();
                         }));
 
-                        subscribtion s = new subscribtion();
+                        subscribtion subscribtionpage = new subscribtion();
                         Form1.main.Invoke(new MethodInvoker(delegate
                         {
-                            s.ShowDialog();
+                            subscribtionpage.ShowDialog();
                         }));
                         return true;
                     }
                     else
                     {
-                        SelectPlayer s = new SelectPlayer(reserveAddress, title);
+                        SelectPlayer playerpage = new SelectPlayer(movieurl, title);
                         Form1.main.Invoke(new MethodInvoker(delegate
                         {
-                            s.ShowDialog();
+                            playerpage.ShowDialog();
                         }));
                         return true;
                     }
@@ -247,8 +246,8 @@ namespace CyroNix
             {
                 Uri uri = new Uri(request.Url);
                 string pid = System.Web.HttpUtility.ParseQueryString(uri.Query).Get("pid");
-                string reserveAddress = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(pid));
-                if (!IsWebUrl(reserveAddress))
+                string movieurl = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(pid));
+                if (!IsWebUrl(movieurl))
                 {
                     return true;
                 }
@@ -264,10 +263,10 @@ namespace CyroNix
                                 cum.ShowDialog();
                             }));
 
-                            subscribtion s = new subscribtion();
+                            subscribtion subscribtionpage = new subscribtion();
                             Form1.main.Invoke(new MethodInvoker(delegate
                             {
-                                s.ShowDialog();
+                                subscribtionpage.ShowDialog();
                             }));
                             return true;
                         }
@@ -282,7 +281,7 @@ namespace CyroNix
                                 }));
                                 return true;
                             }
-                            FileUtils.OpenUrl(reserveAddress);
+                            FileUtils.OpenUrl(movieurl);
                             FileUtils.AddDownloadcount();
                             return true;
                         }
@@ -316,7 +315,7 @@ namespace CyroNix
                         }));
                         return true;
                     }
-                    FileUtils.OpenUrl(reserveAddress);
+                    FileUtils.OpenUrl(movieurl);
                     FileUtils.AddDownloadcount();
                     return true;
                 }
@@ -324,10 +323,10 @@ namespace CyroNix
             else if (request.Url.ToLower().Contains("user/login"))
             {
 
-                Login l = new Login();
+                Login loginpage = new Login();
                 Form1.main.Invoke(new MethodInvoker(delegate
                 {
-                    l.ShowDialog();
+                    loginpage.ShowDialog();
                 }));
                 return true;
             }
@@ -340,10 +339,10 @@ namespace CyroNix
                     }
                     else
                     {
-                        subscribtion l = new subscribtion();
+                        subscribtion subscribtionpage = new subscribtion();
                         Form1.main.Invoke(new MethodInvoker(delegate
                         {
-                            l.ShowDialog();
+                            subscribtionpage.ShowDialog();
                         }));
                         return true;
                     }
@@ -368,15 +367,15 @@ namespace CyroNix
             else if (request.Url.ToLower().Contains("login/logout"))
             {
                 FileUtils.UpdateStatus(0);
-                string logout_data = FileUtils.GetGit(Config.Getdevicelogout()+ "&userid=" + Config.userinf.user_id + "&deviceid=" + FingerPrint.Value());
+                FileUtils.GetGit(Config.Getdevicelogout()+ "&userid=" + Config.userinf.user_id + "&deviceid=" + FingerPrint.Value());
             }
             try
             {
-                Dictionary<string, string> d = FileUtils.GetAppList();
-                foreach (string key in d.Keys)
+                Dictionary<string, string> appdictionary = FileUtils.GetAppList();
+                foreach (string key in appdictionary.Keys)
                 {
                     string value = "";
-                    d.TryGetValue(key, out value);
+                    appdictionary.TryGetValue(key, out value);
 
                     if (request.Url.ToLower().Contains(key) && File.Exists(FileUtils.currentlocation + "\\" + value))
                     {
@@ -449,8 +448,6 @@ namespace CyroNix
 
         public void OnResourceRedirect(IWebBrowser browserControl, IBrowser browser, IFrame frame, IRequest request, IResponse response, ref string newUrl)
         {
-            var newURL = newUrl;
-            newUrl = newURL;
         }
 
         public bool OnProtocolExecution(IWebBrowser browserControl, IBrowser browser, string url)
